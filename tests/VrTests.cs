@@ -37,9 +37,9 @@ public class VrTests
         Player.RunFrame(seconds);
     }
 
-    static float Yaw(Transform t) => MathF.Atan2(t.forward.x, t.forward.z) / Mathf.Deg2Rad;
-
     void Frame(float seconds, params Vector2[] moves) => Frame(0, seconds, TouchPhase.Moved, moves);
+
+    static float Yaw(Transform t) => MathF.Atan2(t.forward.x, t.forward.z) / Mathf.Deg2Rad;
 
     [Fact]
     public void MenuHoldsItsPlaceUntilTheTurnPassesTheLimit()

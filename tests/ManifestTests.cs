@@ -52,5 +52,7 @@ public class ManifestTests : IDisposable
         Assert.Equal("[BuildManifestObject]\nbuildNumber=12\nscmBranch=main\nscmCommitId=\n", manifest.ToString());
         manifest.ClearValues();
         Assert.Throws<KeyNotFoundException>(() => manifest.GetValue("buildNumber"));
+        manifest.SetValue("scmCommitMessage", "Say \"hi\\\"\n");
+        Assert.Equal("{\"scmCommitMessage\":\"Say \\\"hi\\\\\\\"\\u000a\"}", manifest.ToJson());
     }
 }

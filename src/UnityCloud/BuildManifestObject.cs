@@ -126,10 +126,26 @@ namespace UnityCloud
 
             foreach (var kvp in manifestDict)
             {
-                values.Add(string.Format("\"{0}\":\"{1}\"", kvp.Key, kvp.Value));
+                values.Add(string.Format("\"{0}\":\"{1}\"", EscapeJson(kvp.Key), EscapeJson(kvp.Value)));
             }
 
             return string.Format("{{{0}}}", string.Join(",", values.ToArray()));
+        }
+
+        static string EscapeJson(string text)
+        {
+            var sb = new StringBuilder();
+
+            foreach (char c in text ?? string.Empty) {
+                if (c == '"' || c == '\\')
+                    sb.Append('\\').Append(c);
+                else if (c < ' ')
+                    sb.AppendFormat("\\u{0:x4}", (int)c);
+                else
+                    sb.Append(c);
+            }
+
+            return sb.ToString();
         }
 
         public override string ToString()

@@ -31,7 +31,7 @@ public class Ui_RotativeMenu : MonoBehaviour {
         Quaternion oldRotation = UI_RotationRoot.rotation;
 
         // Always undo the motion in the UI to cancel out the camera rotation (at least temporarily)
-        UI_RotationRoot.Rotate(rotationDelta.eulerAngles);
+        UI_RotationRoot.rotation = rotationDelta * UI_RotationRoot.rotation;
 
 
         // If we have rotated beyond some threshold, don't undo the rotation change.

@@ -56,18 +56,6 @@ public struct Quaternion
     public static Quaternion Euler(float x, float y, float z) =>
         new Quaternion(N.Quaternion.CreateFromYawPitchRoll(y * Mathf.Deg2Rad, x * Mathf.Deg2Rad, z * Mathf.Deg2Rad));
 
-    public Vector3 eulerAngles
-    {
-        get
-        {
-            Vector3 forward = this * new Vector3(0, 0, 1), right = this * new Vector3(1, 0, 0), up = this * new Vector3(0, 1, 0);
-            float x = MathF.Atan2(-forward.y, Mathf.Sqrt(forward.x * forward.x + forward.z * forward.z));
-            return new Vector3(Degrees(x), Degrees(MathF.Atan2(forward.x, forward.z)), Degrees(MathF.Atan2(right.y, up.y)));
-        }
-    }
-
-    static float Degrees(float radians) => (radians / Mathf.Deg2Rad % 360f + 360f) % 360f;
-
     public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
     {
         N.Vector3 from = N.Vector3.Normalize(fromDirection.ToNumerics()), to = N.Vector3.Normalize(toDirection.ToNumerics());
@@ -114,11 +102,6 @@ public class Transform
     }
 
     public Vector3 forward => rotation * new Vector3(0, 0, 1);
-
-    public void Rotate(Vector3 eulers)
-    {
-        localRotation = localRotation * Quaternion.Euler(eulers.x, eulers.y, eulers.z);
-    }
 }
 
 public class Object

@@ -9,6 +9,7 @@ public class VrTests
     readonly StereoController stereo;
     readonly VRmodeQuickSwitch quickSwitch;
     readonly Cardboard cardboard;
+    float pitch;
 
     static readonly Vector2 Down = new Vector2(0, -8), Up = new Vector2(0, 8);
 
@@ -32,7 +33,7 @@ public class VrTests
 
     void Frame(float yaw, float seconds, TouchPhase phase, params Vector2[] moves)
     {
-        camera.transform.rotation = Quaternion.Euler(0, yaw, 0);
+        camera.transform.rotation = Quaternion.Euler(pitch, yaw, 0);
         Input.touches = moves.Select(d => new Touch { phase = phase, deltaPosition = d }).ToArray();
         Player.RunFrame(seconds);
     }
@@ -41,9 +42,12 @@ public class VrTests
 
     static float Yaw(Transform t) => MathF.Atan2(t.forward.x, t.forward.z) / Mathf.Deg2Rad;
 
-    [Fact]
-    public void MenuHoldsItsPlaceUntilTheTurnPassesTheLimit()
+    [Theory]
+    [InlineData(0f)]
+    [InlineData(20f)]
+    public void MenuHoldsItsPlaceUntilTheTurnPassesTheLimit(float pitch)
     {
+        this.pitch = pitch;
         foreach (float yaw in new[] { 0f, 30f, 50f })
         {
             Frame(yaw, 0.1f, TouchPhase.Moved);

@@ -19,7 +19,6 @@ public class Ui_RotativeMenu : MonoBehaviour {
 
 
 
-	#if true
 	// Update is called once per frame
 	void LateUpdate () {
         Vector3 currentForward = this.transform.forward;
@@ -45,6 +44,5 @@ public class Ui_RotativeMenu : MonoBehaviour {
         lastForward.y = 0;
     }
 	
-	#endif
 	
 }

@@ -122,14 +122,14 @@ namespace UnityCloud
 
         public string ToJson()
         {
-            List<string> values = new List<string>(manifestDict.Keys.Count);
+            List<string> pairs = new List<string>(manifestDict.Keys.Count);
 
             foreach (var kvp in manifestDict)
             {
-                values.Add(string.Format("\"{0}\":\"{1}\"", EscapeJson(kvp.Key), EscapeJson(kvp.Value)));
+                pairs.Add(string.Format("\"{0}\":\"{1}\"", EscapeJson(kvp.Key), EscapeJson(kvp.Value)));
             }
 
-            return string.Format("{{{0}}}", string.Join(",", values.ToArray()));
+            return string.Format("{{{0}}}", string.Join(",", pairs.ToArray()));
         }
 
         static string EscapeJson(string text)
